@@ -15,8 +15,8 @@ namespace MonoMod.RuntimeDetour
         private static readonly HarmonyLib.Harmony harmony = new HarmonyLib.Harmony("MonoMod.RuntimeDetour stand-in");
         private static readonly Dictionary<MethodBase, Delegate[]> hooks = new Dictionary<MethodBase, Delegate[]>();
         [ThreadStatic] private static bool callingOrig;
-
 #endif
+
         private readonly MethodBase from;
         private readonly Delegate to;
 
@@ -26,6 +26,9 @@ namespace MonoMod.RuntimeDetour
             this.to = to;
         }
 
+        /// <summary>
+        /// The orig delegate that the hook gets is compiled to call CallOrig with its arguments.
+        /// </summary>
         public void Apply()
         {
 #if !NET
@@ -40,8 +43,8 @@ namespace MonoMod.RuntimeDetour
             harmony.Patch(from, new HarmonyLib.HarmonyMethod(typeof(Hook).GetMethod(nameof(Prefix), BindingFlags.NonPublic | BindingFlags.Static)));
 #endif
         }
-#if NET
 
+#if NET
         private static void CallOrig(MethodBase method, object[] instanceAndArguments)
         {
             callingOrig = true;
