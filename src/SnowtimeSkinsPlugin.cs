@@ -170,36 +170,36 @@ namespace SnowtimeSkins
             var skinName = "SnowtimeSkinsVRCSnowtime01";
             try
             {
-                var obj = BodyCatalog.FindBodyPrefab(bodyName);
-                if (!obj)
+                var bodyPrefab = BodyCatalog.FindBodyPrefab(bodyName);
+                if (!bodyPrefab)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin because \"{bodyName}\" doesn't exist");
                     return;
                 }
-                var modelLocator = obj.GetComponent<ModelLocator>();
+                var modelLocator = bodyPrefab.GetComponent<ModelLocator>();
                 if (!modelLocator)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                var obj2 = modelLocator.modelTransform.gameObject;
-                var component = obj2 ? obj2.GetComponent<ModelSkinController>() : null;
-                if (!component)
+                var modelObject = modelLocator.modelTransform.gameObject;
+                var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
                 // Passing true includes inactive children, so renderers that start hidden can
                 // still be found by name.
-                var renderers = obj2.GetComponentsInChildren<Renderer>(true);
-                var componentsInChildren = obj2.GetComponentsInChildren<Light>(true);
+                var renderers = modelObject.GetComponentsInChildren<Renderer>(true);
+                var lights = modelObject.GetComponentsInChildren<Light>(true);
                 var skin = ScriptableObject.CreateInstance<SkinDef>();
                 var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
                 skin.skinDefParams = skinParams;
                 TryCatchThrow("Icon", () => skin.icon = assetBundle.LoadAsset<Sprite>("Assets/snowtime/halo/hunkevolved/Icons/HaloCESpartan_SnowtimeIcon.png"));
                 skin.name = skinName;
                 skin.nameToken = "JALLABEX_SKIN_SNOWTIMESKINSVRCSNOWTIME01_NAME";
-                skin.rootObject = obj2;
+                skin.rootObject = modelObject;
                 // An empty array means no base skin is layered underneath. Only the entries listed
                 // below change the model.
                 TryCatchThrow("Base Skins", () => skin.baseSkins = System.Array.Empty<SkinDef>());
@@ -301,28 +301,28 @@ namespace SnowtimeSkins
                 // This appends the skin after the existing ones. For example, with 3 skins the
                 // length becomes 4 and the new skin sits at index 3. Existing skin indices do not
                 // change.
-                System.Array.Resize(ref component.skins, component.skins.Length + 1);
-                component.skins[component.skins.Length - 1] = skin;
+                System.Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
+                skinController.skins[skinController.skins.Length - 1] = skin;
                 // This runs only after the skin is in the array, so listeners always receive a
                 // skin that is already registered.
-                DroneTechBodySnowtimeSkinsVRCSnowtime01SkinAdded(skin, obj);
+                DroneTechBodySnowtimeSkinsVRCSnowtime01SkinAdded(skin, bodyPrefab);
             }
-            catch (FieldException ex2)
+            catch (FieldException fieldException)
             {
                 // This catch must stay ahead of the general Exception catch. When the inner error
                 // is an ElementException, the log also reports the failing array entry.
-                if (ex2.InnerException is ElementException ex3)
+                if (fieldException.InnerException is ElementException elementException)
                 {
 
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex2.Message}, element: {ex3.Index}");
-                    InstanceLogger.LogWarning(ex3.Message);
-                    InstanceLogger.LogError(ex2.InnerException);
+                    InstanceLogger.LogWarning($"Field causing issue: {fieldException.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
+                    InstanceLogger.LogError(fieldException.InnerException);
                     return;
                 }
                 InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
-                InstanceLogger.LogWarning($"Field causing issue: {ex2.Message}");
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning($"Field causing issue: {fieldException.Message}");
+                InstanceLogger.LogError(fieldException.InnerException);
             }
             catch (Exception ex)
             {
