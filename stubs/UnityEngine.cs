@@ -145,6 +145,8 @@ namespace UnityEngine
 
     public struct Vector3
     {
+        public static Vector3 zero => new Vector3(0, 0, 0);
+
         public float x, y, z;
 
         public Vector3(float x, float y, float z)
